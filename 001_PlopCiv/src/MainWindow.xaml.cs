@@ -499,7 +499,7 @@ namespace PlopCiv
       }
 
       Industry.GetBuildCost(aIndType, aSubType, aLevel
-                                , ref woodCost, ref oreCost, ref foodCost, ref popCost);
+                                , out woodCost, out oreCost, out foodCost, out popCost);
       if (!Square.HaveEnoughMaterials(mHumanPlayer, aIndType, woodCost, oreCost, foodCost, popCost))
       {
         Utility.SoundManager.StartSound("Beep");
@@ -1941,12 +1941,12 @@ namespace PlopCiv
 
       if (Utility.Epicenter.HasValue)
       {
-        DrawIfOnScreen(gr, pixSize, Utility.Epicenter.Value, Terrain.TerrainType.DEFAULT
+        DrawIfOnScreen(gr, pixSize, Utility.Epicenter.Value, Terrain.TerrainType.DONTCARE
                      , Utility.EpiCause, ".", "cross", 10);
       }
       if (Utility.KillPoint.HasValue)
       {
-        DrawIfOnScreen(gr, pixSize, Utility.KillPoint.Value, Terrain.TerrainType.DEFAULT
+        DrawIfOnScreen(gr, pixSize, Utility.KillPoint.Value, Terrain.TerrainType.DONTCARE
                      , "sk", ".", "skull", 12);
       }
     }

@@ -27,7 +27,7 @@ namespace PlopCiv {
 			Line2.Content = aLine2 ?? "";
 
 			double iLoc;
-			BitmapImage iBitmap = Square.GetSquareBitmap(Terrain.TerrainType.Grassland, iResourceName, iResourceClass, iProcessingSpeed, 40, "image1", out iLoc);
+			BitmapImage iBitmap = Square.GetSquareBitmap(Terrain.TerrainType.CLEAR, iResourceName, iResourceClass, iProcessingSpeed, 40, "image1", out iLoc);
 			Img.Source = iBitmap;
 		}
 

@@ -717,7 +717,7 @@ namespace PlopLib
 
       // Only Eranu acts: it perturbs the island unless GetPerturbAmount gives 0. The epicenter
       // uses X = column and Y = row, so the callback receives row first, then column.
-      if (eranuIntent == IslandGodItem.Intention.PERTURB 
+      if (eranuIntent == IslandGodItem.Intention.ATTACK 
         && tyrannusIntent == IslandGodItem.Intention.WAIT)
       {
         perturbAmount = eranu.GetPerturbAmount(aRnd);
@@ -732,7 +732,7 @@ namespace PlopLib
         return;
       }
       if (eranuIntent == IslandGodItem.Intention.WAIT 
-        && tyrannusIntent == IslandGodItem.Intention.PERTURB)
+        && tyrannusIntent == IslandGodItem.Intention.ATTACK)
       {
         int randEpiMod;
         // This uses the shared Utility.rnd, not aRnd. It gives a 60% chance of passing 10 and a

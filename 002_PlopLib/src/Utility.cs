@@ -107,7 +107,7 @@ namespace PlopLib
         public static System.Drawing.Point? Epicenter = null;
         public static String EpiCause = null;
 
-        public enum GameEndType { TYRANNUS_DEATH, AWASH, VILLAGES, SHIPYARDS, NONE };
+        public enum GameEndType { TYRANNUS_DEATH, AWASH, VILLAGES, SHIPYARDS, NONE, WIN };
         #endregion "KILL ZONE"
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace PlopLib
             if (!aDrawPt.HasValue) return new System.Windows.Point(0, 0);
             return new Point(aDrawPt.Value.X, aDrawPt.Value.Y);
         }
-        public enum Side { WHITE, BLACK, OTHER, UNKNOWN };
+        public enum Side { WHITE, BLACK, OTHER, UNKNOWN, HUMAN, COMPUTER };
 
         public enum TriState { FAIL = -1, UNDECIDED = 0, SUCCESS = 1 };  // for TryValidate
     }

@@ -2,7 +2,7 @@ using System;
 using System.Xml.Serialization;
 using System.Xml;
 using System.IO;
-using WpfGameLib.IdLibrary;
+using static WpfGameLib.IdLibrary;
 using System.Collections.Generic;
 
 namespace PlopLib
