@@ -30,9 +30,10 @@ namespace WpfGameLib
 
         /// <summary>
         /// A sprite from a sheet of aRows x aCols frames, read left to right then top to bottom.
-        /// Each frame shows for aFrameMs milliseconds, the frames cycling in turn; one run lasts
-        /// aSpan and aRunCount runs play (-1: forever). The sprite has the pixel size of the
-        /// still image at aImagePath. Both paths are the program's resources.
+        /// Each frame shows for aFrameMs milliseconds in turn; one run lasts aSpan (frames past it
+        /// are cut, the last one holds if they end sooner) and aRunCount runs play (-1: forever).
+        /// The sprite has the pixel size of the still image at aImagePath. Both paths are the
+        /// program's resources.
         /// </summary>
         public SpriteAnimatedSequenceImage(string aSheetPath, string aImagePath, string aName,
             int aRows, int aCols, TimeSpan aSpan, int aFrameMs, int aRunCount)
@@ -55,9 +56,8 @@ namespace WpfGameLib
             int frames = aRows * aCols;
             mFrameAnimation = new RectAnimationUsingKeyFrames
             {
-                Duration = TimeSpan.FromMilliseconds(frames * aFrameMs),
-                RepeatBehavior = aRunCount < 0 ? RepeatBehavior.Forever
-                    : new RepeatBehavior(TimeSpan.FromTicks(aSpan.Ticks * aRunCount))
+                Duration = aSpan,
+                RepeatBehavior = aRunCount < 0 ? RepeatBehavior.Forever : new RepeatBehavior(aRunCount)
             };
             for (int i = 0; i < frames; i++)
             {
