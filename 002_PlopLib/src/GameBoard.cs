@@ -574,7 +574,7 @@ namespace PlopLib
 
         private static bool IsShallow(Square aSq)
         {
-            return aSq.Elevation < 0 && aSq.Elevation >= -50;
+            return ElevationBand(aSq.Elevation) == 1;
         }
 
         /// <summary>
