@@ -66,5 +66,24 @@ namespace PlopTests
             Assert.False(AtlantisScenarioList.ResetSettings("no_such_settings.xml", out err));
             Assert.False(string.IsNullOrEmpty(err));
         }
+
+        // An empty file is refused and leaves what was read before.
+        [Fact]
+        public void ReadingEmptyFileKeepsList()
+        {
+            string path = Path.GetTempFileName();
+            AtlantisScenarioList games = new AtlantisScenarioList();
+            Assert.True(games.ReadFile("settings.xml"));
+            AtlantisLocSettingList settings = games.TheListValue[0].LocSettingsValue;
+            int count = settings.GetCount();
+            Assert.False(settings.ReadFile(path));
+            Assert.Equal(count, settings.GetCount());
+
+            CommodityList goods = new CommodityList();
+            goods.AddItem(new CommodityItem("Wood", 10, 0));
+            Assert.False(goods.ReadFile(path));
+            Assert.Equal(1, goods.GetCount());
+            File.Delete(path);
+        }
     }
 }

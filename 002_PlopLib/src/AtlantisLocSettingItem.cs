@@ -234,9 +234,7 @@ namespace PlopLib
         public bool WriteFile(string fileName)
         {
             try {
-                StreamWriter sw = new StreamWriter(fileName);
-                sw.Write(ToXML());
-                sw.Close();
+                File.WriteAllText(fileName, ToXML());
             } catch (Exception ex) {
                 logger.Info("WriteFile: Got exception '" + ex + "'");
                 return false;

@@ -117,8 +117,9 @@ namespace PlopLib
         /// </summary>
         public void Set(AtlantisLocSettingList aFrom)
         {
+            List<AtlantisLocSettingItem> fromList = aFrom.mTheList;
         	mTheList = new List<AtlantisLocSettingItem>();
-            foreach (AtlantisLocSettingItem alsi in aFrom.mTheList) {
+            foreach (AtlantisLocSettingItem alsi in fromList) {
             	mTheList.Add(new AtlantisLocSettingItem(alsi));
             }
             mCurIdx = aFrom.mCurIdx;
@@ -413,9 +414,7 @@ namespace PlopLib
         public bool WriteFile(string fileName)
         {
             try {
-                StreamWriter sw = new StreamWriter(fileName);
-                sw.Write(ToXML());
-                sw.Close();
+                File.WriteAllText(fileName, ToXML());
             } catch (Exception ex) {
                 logger.Info("WriteFile: Got exception '" + ex + "'");
                 return false;

@@ -200,9 +200,7 @@ namespace PlopLib
         {
             try
             {
-                StreamWriter sw = new StreamWriter(fileName);
-                sw.Write(ToXML());
-                sw.Close();
+                File.WriteAllText(fileName, ToXML());
             }
             catch (Exception ex)
             {

@@ -264,9 +264,7 @@ namespace PlopLib
             // not thrown.
             try
             {
-                StreamWriter sw     = new StreamWriter(fileName);
-                sw.Write(ToXML());
-                sw.Close();
+                File.WriteAllText(fileName, ToXML());
                 return true;
             }
             catch (Exception ex)

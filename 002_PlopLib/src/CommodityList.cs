@@ -121,8 +121,9 @@ namespace PlopLib
 
         public void Set(CommodityList aFrom)
         {
+            List<CommodityItem> fromList = aFrom.mTheList;
             mTheList = new List<CommodityItem>();
-            foreach (var p in aFrom.mTheList)
+            foreach (var p in fromList)
             {
                  mTheList.Add(new CommodityItem(p));
             }
@@ -427,9 +428,7 @@ namespace PlopLib
         {
             try
             {
-                StreamWriter sw     = new StreamWriter(fileName);
-                sw.Write(ToXML());
-                sw.Close();
+                File.WriteAllText(fileName, ToXML());
                 return true;
             }
             catch (Exception ex)

@@ -262,10 +262,8 @@ namespace PlopLib {
     /// <returns>True if successfully executed.</returns>
     public bool WriteFile(string fileName) {
       try {
-        // StreamWriter overwrites an existing file rather than appending to it.
-        StreamWriter writer = new StreamWriter(fileName);
-        writer.Write(ToXML());
-        writer.Close();
+        // WriteAllText overwrites an existing file rather than appending to it.
+        File.WriteAllText(fileName, ToXML());
       } catch (Exception ex) {
         // Failures are logged at Info and reported only through the return value.
         logger.Info("WriteFile: Got exception '" + ex + "'");

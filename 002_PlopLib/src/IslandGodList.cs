@@ -136,11 +136,12 @@ namespace PlopLib
     public void Set(IslandGodList aFrom)
       //-----------------------------------
     {
-      // Runs before aFrom is read, so a null aFrom clears the beams but leaves items, index and
-      // header as they were.
+      // aFrom is read first, so a null aFrom throws and leaves beams, items, index and header as
+      // they were.
+      List<IslandGodItem> fromList = aFrom.mTheList;
       mZapLines = new List<Line>();
       mTheList = new List<IslandGodItem>();
-      foreach (IslandGodItem item in aFrom.mTheList)
+      foreach (IslandGodItem item in fromList)
       {
         mTheList.Add(new IslandGodItem(item));
       }
@@ -451,11 +452,9 @@ namespace PlopLib
     {
       try
       {
-        // StreamWriter(path) replaces any existing file. Every failure is reported only as a false
+        // WriteAllText replaces any existing file. Every failure is reported only as a false
         // result.
-        StreamWriter sw = new StreamWriter(fileName);
-        sw.Write(ToXML());
-        sw.Close();
+        File.WriteAllText(fileName, ToXML());
       }
       catch (Exception ex)
       {
@@ -923,8 +922,9 @@ namespace PlopLib
         return;
       }
 
-      // Now build line objects for the zappers firing.
-      BuildZapLines(aGc, zapperSqL, aEpicenter, aBoardToDisplayCoord, aPixSize);
+      // Now build line objects for the zappers firing, those GetZapperDamage put in BeamFireL.
+      BuildZapLines(aGc, zapperSqL.FindAll(sq => Utility.BeamFireL.Contains(
+        new System.Drawing.Point(sq.Col, sq.Row))), aEpicenter, aBoardToDisplayCoord, aPixSize);
 
       // Two cuts of 5 to 34 each. Example: 50 minus 20 leaves 30, minus 10 leaves 20, so the
       // target loses 20 Hp.

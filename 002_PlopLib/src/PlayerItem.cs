@@ -204,10 +204,8 @@ namespace PlopLib
     {
       try
       {
-        // StreamWriter(path) replaces any existing file. Failures are only reported as false.
-        StreamWriter sw = new StreamWriter(fileName);
-        sw.Write(ToXML());
-        sw.Close();
+        // WriteAllText replaces any existing file. Failures are only reported as false.
+        File.WriteAllText(fileName, ToXML());
       }
       catch (Exception ex)
       {

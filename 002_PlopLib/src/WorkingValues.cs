@@ -130,9 +130,7 @@ namespace PlopLib
 		{
 			try
 			{
-				StreamWriter writer= new StreamWriter( fileName );
-				writer.Write( ToXML( ) );
-				writer.Close( );
+				File.WriteAllText( fileName, ToXML( ) );
 			}
 			catch (Exception e)
 			{
