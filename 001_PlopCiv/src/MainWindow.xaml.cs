@@ -654,10 +654,15 @@ namespace PlopCiv
     #region Menu Methods
     /// <summary>
     /// Tech, markers and island gods are reset before the scenario builds its board. An unknown
-    /// name returns before the command panel is shown.
+    /// name is refused before anything changes.
     /// </summary>
     public void NewGame(string aScenario)
     {
+      if (aScenario != "raiseland" && aScenario != "upheaval" && aScenario != "atlantis")
+      {
+        ResultBox.ShowError("Unknown scenario '" + aScenario + "'");
+        return;
+      }
       Utility.Work.mScenarioName = aScenario;
       Utility.Work.CurrentTechL.Reset();
       ClearTempMarkers();
@@ -839,8 +844,8 @@ namespace PlopCiv
 
     /// <summary>
     /// Both settings files are reset, stopping at the first failure, so the in-memory lists are
-    /// reset only when both succeeded. Marking the game over makes board clicks do nothing until a
-    /// new game starts.
+    /// reset only when both succeeded. Marking the game over makes board clicks do nothing, and
+    /// Pass is disabled, until a new game starts.
     /// </summary>
     private void ResetAtlantisAction()
     {
@@ -862,6 +867,7 @@ namespace PlopCiv
       Utility.ScenarioList.Reset();
       Utility.Work.CurrentTechL.Reset();
       Utility.Work.mGameOver = true;
+      SetCommandEnable(false, true, Visibility.Visible);
       cover.Visibility = Visibility.Visible;
     }
     private void upheaval_Click(object sender, RoutedEventArgs e)
@@ -1182,10 +1188,11 @@ namespace PlopCiv
       switch (Utility.Work.mScenarioName)
       {
         case "raiseland":
-          // LeftButtonRaiseLand always returns false, so every raise falls through to
-          // EndTurnActions.
+          // LeftButtonRaiseLand ends the turn itself before it raises, so that the raise's
+          // epicenter stays shown until the next turn.
           if(LeftButtonRaiseLand(sq, aDisplayRow, aDisplayCol, aBoardRow, aBoardCol))
           {
+            mIgnoreEvents = false;
             return;
           }
           break;
@@ -1332,8 +1339,9 @@ namespace PlopCiv
       // Raises land by 40 to 69, since Next(30) yields 0 to 29.
       int amt = 40 + Utility.rnd.Next(30);
       Utility.SoundManager.StartSound("holy3");
+      EndTurnActions();
       PerturbIsland(amt, boardRow, boardCol, "gcr");
-      return false;
+      return true;
     }
     #endregion
 
@@ -1485,7 +1493,7 @@ namespace PlopCiv
       ResultBox.Show("Game over", headerLines, null, true
                    , System.Windows.Forms.MessageBoxButtons.OK, new Font("Arial", 24));
       SaveSettings(Utility.Work.mScenarioName);
-      SetCommandEnable(false, false, Visibility.Visible);
+      SetCommandEnable(false, true, Visibility.Visible);
     }
     /// <summary>
     /// Only Atlantis and Upheaval have settings files. Any other name shows an error and writes
@@ -1688,7 +1696,7 @@ namespace PlopCiv
     }
     /// <summary>
     /// Single steps move a fifth of the visible span and double steps half: 30 visible columns give
-    /// 6 and 15. Diagonal types set both axes. The edge test uses the upper-left position before
+    /// 6 and 15. Diagonal types set both axes. The edge test uses the upper-left position after
     /// the step is added, and false means the scroll is refused.
     /// </summary>
     private bool OutofBoundsCheckHandler(SquareDisplayBoardUc.ScrollType aStype
@@ -1755,10 +1763,10 @@ namespace PlopCiv
         ydir = -singleYstep;
       }
 
-      if ((xdir > 0 && (map1.UpperLeftPosition.X > (map1.NumCols - map1.NumVisibleCols)))
-          || (xdir < 0 && map1.UpperLeftPosition.X < 0)
-          || (ydir > 0 && (map1.UpperLeftPosition.Y > (map1.NumRows - map1.NumVisibleRows)))
-          || (ydir < 0 && map1.UpperLeftPosition.Y < 0))
+      if ((xdir > 0 && (map1.UpperLeftPosition.X + xdir > (map1.NumCols - map1.NumVisibleCols)))
+          || (xdir < 0 && map1.UpperLeftPosition.X + xdir < 0)
+          || (ydir > 0 && (map1.UpperLeftPosition.Y + ydir > (map1.NumRows - map1.NumVisibleRows)))
+          || (ydir < 0 && map1.UpperLeftPosition.Y + ydir < 0))
       {
         return false;
       }
