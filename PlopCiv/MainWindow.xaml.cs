@@ -101,14 +101,8 @@ namespace PlopCiv
         return false;
       }
 
-      bool res = DoBuild(boardRow, boardCol, displayRow, displayCol, sq, indType, subType
+      return DoBuild(boardRow, boardCol, displayRow, displayCol, sq, indType, subType
               , woodCost, foodCost, oreCost, popCost);
-      if (!res)
-      {
-        return false;
-      }
-
-      return true;
     }
     /// <summary>
     /// Returns the identity to build, or null when the player cancels. The dialog is skipped only
@@ -117,13 +111,13 @@ namespace PlopCiv
     private string GetBuildChoice(bool isShiftDown, Square sq)
     {
       string identity = null;
-      List<SelectPopUc> selectedObjs;
+      List<SelectPopUc> validObjs;
       List<SelectPopUc> invalidObjs;
-      if (!LoadSpu(mHumanPlayer, sq, out selectedObjs, out invalidObjs, out identity)
+      if (!LoadSpu(mHumanPlayer, sq, out validObjs, out invalidObjs, out identity)
           || isShiftDown)
       {
         PopSelect ps = new PopSelect();
-        ps.Load(mHumanPlayer, sq, selectedObjs, invalidObjs);
+        ps.Load(mHumanPlayer, sq, validObjs, invalidObjs);
         bool? result = ps.ShowDialog();
         if (result != true)
         {
@@ -133,14 +127,14 @@ namespace PlopCiv
         identity = ps.mIdentity;
         string indType;
         string subType;
-        int sqCount;
+        int sqNumber;
         int newLvl;
-        Industry.FromIdentityString(ps.mIdentity, out indType, out subType, out sqCount, out newLvl);
+        Industry.FromIdentityString(ps.mIdentity, out indType, out subType, out sqNumber, out newLvl);
         // Bulldoze identities are rebuilt with the square's current level, so CheckBuild, which
         // rejects bulldozing at level 0 or below, sees what is actually standing.
         if (indType == "x" && sq.Level > 0)
         {
-          identity = Industry.ToIdentityString(indType, subType, sqCount, sq.Level);
+          identity = Industry.ToIdentityString(indType, subType, sqNumber, sq.Level);
         }
       }
 
@@ -164,7 +158,7 @@ namespace PlopCiv
       string aircIdent = null;
       string aircupIdent = null;
       string sailIdent = null;
-      string launchWord = null;
+      string launchIdent = null;
 
       // Levels below 1 offer every base industry at the next level. The zapper also needs the
       // "techzapper" tech.
@@ -186,7 +180,7 @@ namespace PlopCiv
       {
         possibleL = GetNavalPossibles(aSq, out sailIdent, out steamIdent, out steamupIdent
                                     , out subIdent, out airbIdent, out aircIdent, out aircupIdent
-                                    , out launchWord);
+                                    , out launchIdent);
       }
       else if (aSq.Level < 3) // Partially built industry
       {
@@ -210,7 +204,7 @@ namespace PlopCiv
           priority = aSq.GetPriority(indPl);
           // 150 marks the automatic choice. A later 150 overwrites an earlier one here, and the
           // yard ordering below can override both.
-          if (priority == 150)
+          if (priority == Industry.PRIORITY_OPTIMUM)
           {
             aIdentity = item;
           }
@@ -220,9 +214,9 @@ namespace PlopCiv
       }
 
       // What is built in this spot can not be changed
-      if (launchWord != null)
+      if (launchIdent != null)
       {
-        upgradePriority = launchWord;
+        upgradePriority = launchIdent;
       }
       else if (aircIdent != null)
       {
@@ -241,12 +235,12 @@ namespace PlopCiv
         upgradePriority = sailIdent;
       }
 
-      // The first non-null of launchWord, aircIdent, steamIdent, subIdent and sailIdent wins. It
+      // The first non-null of launchIdent, aircIdent, steamIdent, subIdent and sailIdent wins. It
       // is forced to 150 only if it landed in spuL, since Find does not search the invalid list.
-      SelectPopUc ident = spuL.Find(x => x.mIdentity == upgradePriority);
-      if (ident != null)
+      SelectPopUc upgradeSpu = spuL.Find(x => x.mIdentity == upgradePriority);
+      if (upgradeSpu != null)
       {
-        ident.SetPriority(150);
+        upgradeSpu.SetPriority(Industry.PRIORITY_OPTIMUM);
         aIdentity = upgradePriority;
       }
 
@@ -262,7 +256,7 @@ namespace PlopCiv
 
       // True only when exactly one valid choice carries priority 150. Zero or several such choices
       // make the caller show the selection dialog.
-      return spuL.FindAll(x => x.mPriority == 150).Count == 1;
+      return spuL.FindAll(x => x.mPriority == Industry.PRIORITY_OPTIMUM).Count == 1;
     }
     /// <summary>
     /// Every identity is built for the next level (Level + 1) with the yard's base type and
@@ -437,9 +431,9 @@ namespace PlopCiv
         return false;
       }
 
-      int sqCount;
+      int sqNumber;
       int newLvl;
-      Industry.FromIdentityString(identity, out indType, out subType, out sqCount, out newLvl);
+      Industry.FromIdentityString(identity, out indType, out subType, out sqNumber, out newLvl);
       string ind = CheckBuild(indType, subType, newLvl
                             , out woodCost, out oreCost, out foodCost, out popCost);
       if (ind == null)
@@ -541,8 +535,8 @@ namespace PlopCiv
           {
             PayCosts(woodCost, foodCost, oreCost, popCost);
             Utility.SoundManager.StartSound("ship2bell");
-            int idx = Industry.EvacAmount(sq.IndType, sq.SubType);
-            Utility.Work.mEvacuated += idx;
+            int evacAmount = Industry.EvacAmount(sq.IndType, sq.SubType);
+            Utility.Work.mEvacuated += evacAmount;
             UpdateEvacuation();
             SetBuildSquaresWithDisplay(gc, sq, null, ".", 1, SetSquareLevel);
             return true;
@@ -954,8 +948,7 @@ namespace PlopCiv
     /// </summary>
     private void SaveGameAction(object arg1)
     {
-      string outpath = SaveFileName;
-      if (!Utility.Work.WriteFile(outpath))
+      if (!Utility.Work.WriteFile(SaveFileName))
       {
         Utility.SoundManager.StartSound("Beep");
         ResultBox.ShowError("saveGame_Click: Write save.xml failed");
@@ -988,9 +981,7 @@ namespace PlopCiv
     #region Square Display Actions
     private void Map1_OnSdMouseWheel(object sender, SelectEventArgs e)
     {
-      int? wheelDelta = e.SelectedObject as int?;
-
-      WglUtility.Arg1ExceptionLogging(MouseWheelAction, wheelDelta, "Map1_OnSdMouseWheel", "mouse wheel event");
+      WglUtility.Arg1ExceptionLogging(MouseWheelAction, e.SelectedObject, "Map1_OnSdMouseWheel", "mouse wheel event");
     }
     /// <summary>
     /// Zoom levels run from 1 to 4. A step past either end, or a null delta, returns with nothing
@@ -1165,8 +1156,8 @@ namespace PlopCiv
         return;
       }
 
-      bool mIsShiftDown = (Keyboard.GetKeyStates(Key.LeftShift) & KeyStates.Down) > 0
-                        || (Keyboard.GetKeyStates(Key.RightShift) & KeyStates.Down) > 0;
+      bool isShiftDown = (Keyboard.GetKeyStates(Key.LeftShift) & KeyStates.Down) > 0
+                       || (Keyboard.GetKeyStates(Key.RightShift) & KeyStates.Down) > 0;
 
       int aDisplayRow;
       int aDisplayCol;
@@ -1198,7 +1189,7 @@ namespace PlopCiv
           break;
 
         case "atlantis":
-          if (!BuildSequence(mIsShiftDown, sq, aDisplayRow, aDisplayCol, aBoardRow, aBoardCol))
+          if (!BuildSequence(isShiftDown, sq, aDisplayRow, aDisplayCol, aBoardRow, aBoardCol))
           {
             mIgnoreEvents = false;
             return;
@@ -1206,7 +1197,7 @@ namespace PlopCiv
           break;
 
         case "upheaval":
-          if (!BuildSequence(mIsShiftDown, sq, aDisplayRow, aDisplayCol, aBoardRow, aBoardCol))
+          if (!BuildSequence(isShiftDown, sq, aDisplayRow, aDisplayCol, aBoardRow, aBoardCol))
           {
             mIgnoreEvents = false;
             return;
@@ -1233,8 +1224,7 @@ namespace PlopCiv
     }
     private void winBtn_Click(object sender, RoutedEventArgs e)
     {
-      string errMsg = "Win Button";
-      GameEndCommon(Utility.GameEndType.WIN, errMsg);
+      GameEndCommon(Utility.GameEndType.WIN, "Win Button");
     }
     /// <summary>
     /// Order matters. Gods pick intentions for the current turn, last turn's markers are cleared,
@@ -1477,7 +1467,6 @@ namespace PlopCiv
     private void GameEndCommon(Utility.GameEndType aEndType, string reason)
     {
       UpdateCommodGrid(Utility.Work.Players[0]);
-      AtlantisScenarioItem ncObj = Utility.ScenarioList[Utility.ScenarioList.CurIdxValue];
       if (Utility.ScenarioList.CurIdxValue < Utility.ScenarioList.GetCount() - 1)
       {
         Utility.ScenarioList.CurIdxValue++;
@@ -1678,10 +1667,10 @@ namespace PlopCiv
       {
         laborUc.SetAmount(laborPl.ToAmtString(), laborPl.ToExplanation());
       }
-      CommodityItem craneP1 = aPl.CommoditiesValue.GetName("Repl Yard");
-      if (craneP1 != null)
+      CommodityItem cranePl = aPl.CommoditiesValue.GetName("Repl Yard");
+      if (cranePl != null)
       {
-        craneUc.SetAmount(craneP1.ToAmtString(), craneP1.ToExplanation());
+        craneUc.SetAmount(cranePl.ToAmtString(), cranePl.ToExplanation());
       }
     }
 
@@ -1830,8 +1819,8 @@ namespace PlopCiv
         return false;
       }
 
-      aDisplayRow = (int)aDisplayPos.Value.Y;
-      aDisplayCol = (int)aDisplayPos.Value.X;
+      aDisplayRow = aDisplayPos.Value.Y;
+      aDisplayCol = aDisplayPos.Value.X;
 
       Point boardPt = map1.DisplayToBoardCoord(aDisplayRow, aDisplayCol);
       aBoardCol = boardPt.X;
@@ -2106,7 +2095,7 @@ namespace PlopCiv
     private Label CreateSquareLabel(string aName, int pixSize, FontWeight aFontWeight
                                     , Brush aBackground, double aOpacity)
     {
-      Label l = new Label
+      return new Label
       {
         Name = aName,
         Content = "",
@@ -2118,8 +2107,6 @@ namespace PlopCiv
         Background = aBackground,
         Opacity = aOpacity
       };
-
-      return l;
     }
     /// <summary>
     /// With aClearExisting, the old label and image are removed by the names from

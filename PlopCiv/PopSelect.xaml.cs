@@ -20,8 +20,8 @@ namespace PlopCiv
             mIdentity = null;
 
             curImageLbl.Background = aSq.GetTerrainColor();
-            double px;
-            curImage.Source = aSq.GetSquareBitmap(40, "curImage", out px);
+            double opacity;
+            curImage.Source = aSq.GetSquareBitmap(40, "curImage", out opacity);
 
             foreach(SelectPopUc spu in spuL)
             {

@@ -19,15 +19,15 @@ namespace PlopCiv {
 		public SelectPopUc(string aIdentity, int aPriority, string aLine1, string aLine2) {
 			this.InitializeComponent();
 			mIdentity = aIdentity;
-			string iResourceName, iResourceClass;
-			int iPopMass, iProcessingSpeed;
-			Industry.FromIdentityString(aIdentity, out iResourceName, out iResourceClass, out iPopMass, out iProcessingSpeed);
+			string iIndType, iSubType;
+			int iSquareNumber, iLevel;
+			Industry.FromIdentityString(aIdentity, out iIndType, out iSubType, out iSquareNumber, out iLevel);
 			mPriority = aPriority;
 			Line1.Content = aLine1 ?? "";
 			Line2.Content = aLine2 ?? "";
 
-			double iLoc;
-			BitmapImage iBitmap = Square.GetSquareBitmap(Terrain.TerrainType.CLEAR, iResourceName, iResourceClass, iProcessingSpeed, 40, "image1", out iLoc);
+			double iOpacity;
+			BitmapImage iBitmap = Square.GetSquareBitmap(Terrain.TerrainType.CLEAR, iIndType, iSubType, iLevel, 40, "image1", out iOpacity);
 			Img.Source = iBitmap;
 		}
 
@@ -47,9 +47,9 @@ namespace PlopCiv {
 			// Only exactly 50, 100 and 150 get their own colour; any other value, such as 75 or 0,
 			// falls to the default.
 			switch (aPriority) {
-				case 100: return Brushes.PaleGoldenrod;
-				case 50: return Brushes.LightGray;
-				case 150: return Brushes.PaleGreen;
+				case Industry.PRIORITY_NORMAL: return Brushes.PaleGoldenrod;
+				case Industry.PRIORITY_LOW: return Brushes.LightGray;
+				case Industry.PRIORITY_OPTIMUM: return Brushes.PaleGreen;
 				default: return Brushes.PaleVioletRed;
 			}
 		}

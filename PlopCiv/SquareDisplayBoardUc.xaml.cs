@@ -337,7 +337,7 @@ namespace PlopCiv
     }
     private void UserControl_MouseWheel(object sender, MouseWheelEventArgs e)
     {
-      Raise(OnSdMouseWheel, (int?)e.Delta);
+      Raise(OnSdMouseWheel, e.Delta);
     }
     private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e)
     {
