@@ -232,19 +232,19 @@ namespace PlopLib
 		/// <summary>Finds the sprite name (not including file name extention) from industry, subtype, and level.</summary> 
 		internal static string GetImageBaseNameFromTypeSubType(string aIndustry, string aSubType, int aLevel)
 		{
-			string text;
+			string baseName;
 			switch (aIndustry)
 			{
 			case TYPE_SAIL:
-				text = "ship";
+				baseName = "ship";
 				break;
 			case TYPE_STEAM:
 				// Steam at level 0 or 1 shares the sailing ship sprite, and only level 2 and above
 				// shows the steam sprite.
 				if (aLevel < 2)
-					text = "ship";
+					baseName = "ship";
 				else
-					text = TYPE_STEAM;
+					baseName = TYPE_STEAM;
 				break;
 			case TYPE_SHIP1_1:
 			case TYPE_SHIP1_2:
@@ -262,13 +262,13 @@ namespace PlopLib
 				// shows the advanced sprite; any other SubType, the sail mode included, falls back
 				// to the plain ship sprite.
 				if (aSubType == TYPE_STEAMUP)
-					text = Industry.TYPE_STEAMUP;
+					baseName = Industry.TYPE_STEAMUP;
 				else if (aSubType == TYPE_SAILDOWN)
-					text = "shipdown";
+					baseName = "shipdown";
 				else if (aSubType == TYPE_STEAM && aLevel > 1)
-					text = TYPE_STEAM;
+					baseName = TYPE_STEAM;
 				else
-					text = "ship";
+					baseName = "ship";
 				break;
 			case TYPE_SUB1_1:
 			case TYPE_SUB1_2:
@@ -285,13 +285,13 @@ namespace PlopLib
 				// Sub yards use the same "shipdown" sprite as ship yards when the downgrade
 				// command is given.
 				if (aSubType == TYPE_SUBUP)
-					text = TYPE_SUBUP;
+					baseName = TYPE_SUBUP;
 				else if (aSubType == TYPE_SAILDOWN)
-					text = "shipdown";
+					baseName = "shipdown";
 				else if (aSubType == TYPE_SUB && aLevel > 1)
-					text = TYPE_SUB;
+					baseName = TYPE_SUB;
 				else
-					text = "nship";
+					baseName = "nship";
 				break;
 			case TYPE_AIR1_1:
 			case TYPE_AIR1_2:
@@ -302,49 +302,49 @@ namespace PlopLib
 			case TYPE_AIR2_3:
 			case TYPE_AIR2_4:
 				if (aSubType == TYPE_AIRCUP)
-					text = TYPE_AIRCUP;
+					baseName = TYPE_AIRCUP;
 				else if (aSubType == TYPE_AIRBDOWN)
-					text = TYPE_AIRBDOWN;
+					baseName = TYPE_AIRBDOWN;
 				else if (aSubType == TYPE_AIRC && aLevel > 1)
-					text = TYPE_AIRC;
+					baseName = TYPE_AIRC;
 				else
-					text = TYPE_AIRB;
+					baseName = TYPE_AIRB;
 				break;
 			case TYPE_RUIN:
-				text = "ruin";
+				baseName = "ruin";
 				break;
 			case TYPE_FARM:
-				text = "farm";
+				baseName = "farm";
 				break;
 			case TYPE_MINE:
-				text = "mine";
+				baseName = "mine";
 				break;
 			case TYPE_WOODCUT:
-				text = "woodcut";
+				baseName = "woodcut";
 				break;
 			case TYPE_ZAPPER:
-				text = "zap";
+				baseName = "zap";
 				break;
 			case TYPE_VILLAGE:
-				text = "village";
+				baseName = "village";
 				break;
 			case TYPE_GCROSS:
-				text = "cross";
+				baseName = "cross";
 				break;
 			case TYPE_ECROSS:
-				text = "cross";
+				baseName = "cross";
 				break;
 			case TYPE_BEAM:
-				text = "beam";
+				baseName = "beam";
 				break;
 			case TYPE_SKULL:
-				text = "skull";
+				baseName = "skull";
 				break;
 			default:
-				text = null;
+				baseName = null;
 				break;
 			}
-			return text;
+			return baseName;
 		}
 
 		/// <summary>true when the sprite base name shows a square with no built industry (level 0) </summary>
@@ -446,12 +446,12 @@ namespace PlopLib
 		{
 			// Next(100) returns 0 to 99. Values 81 to 99 give a village (19%), 56 to 80 a mine
 			// (25%), 31 to 55 a woodcutter (25%) and 0 to 30 a farm (31%).
-			int num = Utility.rnd.Next(100);
-			if (num > 80)
+			int roll = Utility.rnd.Next(100);
+			if (roll > 80)
 				return "v";
-			if (num > 55)
+			if (roll > 55)
 				return "m";
-			if (num > 30)
+			if (roll > 30)
 				return "w";
 			return "f";
 		}
@@ -997,11 +997,11 @@ namespace PlopLib
 		{
 			// This returns the yard's number, 1 to 4, which is shared across yard kinds, or -1 for
 			// a non-yard.
-			int dummy;		// number of this base
+			int shipyardNumber;		// number of this base
 			int dummy2;
 			string dummy3;
-			Industry.IndustryComponents(industry, out dummy, out dummy2, out dummy3);
-			return dummy;
+			Industry.IndustryComponents(industry, out shipyardNumber, out dummy2, out dummy3);
+			return shipyardNumber;
 		}
 		/// <summary>used to start shipyard construction</summary>
 		public static int IndustryToBuildSquare(string industry)
@@ -1048,7 +1048,7 @@ namespace PlopLib
 
 		public static void AddShipyard(GameBoard aBoard, string aYardId, int aLevel, string aShipType, int x1, int y1, int x2, int y2, int x3, int y3, int x4, int y4)
 		{
-			Square z1 = aBoard.GetSquare(y1, x1);
+			Square sq1 = aBoard.GetSquare(y1, x1);
 			string yId2;
 			string yId3;
 			string yId4;
@@ -1058,25 +1058,25 @@ namespace PlopLib
 			if (!Industry.GetYardIds(aYardId, out yId2, out yId3, out yId4, out yId5))
 				throw new Exception("Can't find yardId's for aYardId='" + aYardId + "'");
 
-			z1.IndType = aYardId;
-			z1.SubType = aShipType;
-			z1.Level = aLevel;
-			Square z2 = aBoard.GetSquare(y2, x2);
-			z2.IndType = yId2;
-			z2.SubType = aShipType;
-			z2.Level = aLevel;
-			Square z3 = aBoard.GetSquare(y3, x3);
-			z3.IndType = yId3;
-			z3.SubType = aShipType;
-			z3.Level = aLevel;
-			// Only sub and air yards have a fourth square. Ship yards stop after z3, which leaves
+			sq1.IndType = aYardId;
+			sq1.SubType = aShipType;
+			sq1.Level = aLevel;
+			Square sq2 = aBoard.GetSquare(y2, x2);
+			sq2.IndType = yId2;
+			sq2.SubType = aShipType;
+			sq2.Level = aLevel;
+			Square sq3 = aBoard.GetSquare(y3, x3);
+			sq3.IndType = yId3;
+			sq3.SubType = aShipType;
+			sq3.Level = aLevel;
+			// Only sub and air yards have a fourth square. Ship yards stop after sq3, which leaves
 			// yId4 null.
 			if (Industry.IsSubYard(aYardId) || Industry.IsAirYard(aYardId))
 			{
-				Square z4 = aBoard.GetSquare(y4, x4);
-				z4.IndType = yId4;
-				z4.SubType = aShipType;
-				z4.Level = aLevel;
+				Square sq4 = aBoard.GetSquare(y4, x4);
+				sq4.IndType = yId4;
+				sq4.SubType = aShipType;
+				sq4.Level = aLevel;
 			}
 		}
 
@@ -1149,8 +1149,7 @@ namespace PlopLib
 			}
 			if (Industry.IsNavalYard(industry))
 			{
-				string t = Industry.ShipCondition(industry, aSubType, Industry.IndustryToShipYardNumber(industry), level.Value);
-				return t;
+				return Industry.ShipCondition(industry, aSubType, Industry.IndustryToShipYardNumber(industry), level.Value);
 			}
 			switch (industry)
 			{

@@ -122,10 +122,10 @@ namespace PlopLib
             return list;
         }
 
-        public int GetPriority(Industry aIndType)
+        public int GetPriority(Industry aInd)
         {
             // The priority comes from the given industry, measured against this square's terrain.
-            return aIndType.GetPriority(TerType);
+            return aInd.GetPriority(TerType);
         }
 
         public static bool HaveEnoughMaterials(PlayerItem aPlayer, string ind, int woodCost, int oreCost, int foodCost, int popCost)
@@ -196,9 +196,7 @@ namespace PlopLib
             // Production depends on both the industry and the terrain it sits on; a fresh Industry
             // is built from IndType and Level on every call.
             var aInd = new Industry(IndType, Level);
-            var aList = aInd.GetProduce(TerType);
-
-            return aList;
+            return aInd.GetProduce(TerType);
         }
 
         //********************************************
@@ -215,20 +213,20 @@ namespace PlopLib
             // a label and every other square gets an empty second line.
             if (Level > 0)
             {
-                var aStr1 = Industry.IndustryToString(IndType, SubType, Level);
-                var aStr2 = GetProduce().ToDescString();
-                var aStr3 = GetConsume().ToDescString();
+                var aIndName = Industry.IndustryToString(IndType, SubType, Level);
+                var aProduceStr = GetProduce().ToDescString();
+                var aConsumeStr = GetConsume().ToDescString();
 
                 // Villages show population instead of production, and naval yards show only their
                 // name.
                 if (IndType == "v")
-                    aHelp2 = aStr1 + " (Pop " + GetPopulation() + ", consumes " + aStr3 +")";
+                    aHelp2 = aIndName + " (Pop " + GetPopulation() + ", consumes " + aConsumeStr +")";
                 else
                 {
                     if (IsNavalYard())
-                        aHelp2 = aStr1;
+                        aHelp2 = aIndName;
                     else
-                        aHelp2 = aStr1 + " (Produces " + aStr2 + ", consumes " + aStr3 + ")";
+                        aHelp2 = aIndName + " (Produces " + aProduceStr + ", consumes " + aConsumeStr + ")";
                 }
             }
             else
@@ -343,7 +341,7 @@ namespace PlopLib
 
             // The file name joins base name, level digit and pixel size, e.g. base "farm" at level
             // 3 and size 40 gives "Images/farm3_40.png"; a level-0 base name gives "farm0_40.png".
-            return "Images/" + aBaseName.ToString() + "" + aAdjLevel + "_" + aSize + ".png";
+            return "Images/" + aBaseName + aAdjLevel + "_" + aSize + ".png";
         }
 
         //********************************************

@@ -6,7 +6,7 @@ namespace PlopLib
     {
         public enum TerrainType : int { CLEAR, RIVERBEND, MOUNTAIN, HILLS, DESERT, FOREST, SWAMP, SHALLOW_WATER, DEEP_WATER, DONTCARE, APPROPRIATE };
 
-        #region Unused
+        #region Production Priorities
 
         /// <summary>
         /// Higher means the terrain suits this producer better. Terrains that are not listed, such
@@ -17,19 +17,19 @@ namespace PlopLib
             switch (aTerrain)
             {
                 case TerrainType.FOREST:
-                    return 150;
+                    return Industry.PRIORITY_OPTIMUM;
                 case TerrainType.CLEAR:
-                    return 100;
+                    return Industry.PRIORITY_NORMAL;
                 case TerrainType.HILLS:
                 case TerrainType.DESERT:
                 case TerrainType.SWAMP:
-                    return 50;
+                    return Industry.PRIORITY_LOW;
                 case TerrainType.MOUNTAIN:
                 case TerrainType.SHALLOW_WATER:
                 case TerrainType.DEEP_WATER:
-                    return 0;
+                    return Industry.PRIORITY_BAD;
                 default:
-                    return 100;
+                    return Industry.PRIORITY_NORMAL;
             }
         }
         public static int GetFarmProductionPriority(TerrainType aTerrain)
@@ -37,19 +37,19 @@ namespace PlopLib
             switch (aTerrain)
             {
                 case TerrainType.CLEAR:
-                    return 150;
+                    return Industry.PRIORITY_OPTIMUM;
                 case TerrainType.FOREST:
-                    return 100;
+                    return Industry.PRIORITY_NORMAL;
                 case TerrainType.HILLS:
                 case TerrainType.DESERT:
                 case TerrainType.SWAMP:
-                    return 50;
+                    return Industry.PRIORITY_LOW;
                 case TerrainType.MOUNTAIN:
                 case TerrainType.SHALLOW_WATER:
                 case TerrainType.DEEP_WATER:
-                    return 0;
+                    return Industry.PRIORITY_BAD;
                 default:
-                    return 100;
+                    return Industry.PRIORITY_NORMAL;
             }
         }
         /// <summary>
@@ -61,16 +61,16 @@ namespace PlopLib
             switch (aTerrain)
             {
                 case TerrainType.HILLS:
-                    return 150;
+                    return Industry.PRIORITY_OPTIMUM;
                 case TerrainType.CLEAR:
                 case TerrainType.DESERT:
-                    return 50;
+                    return Industry.PRIORITY_LOW;
                 case TerrainType.SWAMP:
                 case TerrainType.SHALLOW_WATER:
                 case TerrainType.DEEP_WATER:
-                    return 0;
+                    return Industry.PRIORITY_BAD;
                 default:
-                    return 100;
+                    return Industry.PRIORITY_NORMAL;
             }
         }
 
@@ -122,10 +122,10 @@ namespace PlopLib
             {
                 // Next(100) gives 0..99. Values 81..99 (19 of 100) give forest and 61..80 (20)
                 // give desert, which leaves 61 of 100 for clear.
-                int exc = Utility.rnd.Next(100);
-                if (exc > 80)
+                int roll = Utility.rnd.Next(100);
+                if (roll > 80)
                     return TerrainType.FOREST;
-                else if (exc > 60)
+                else if (roll > 60)
                     return TerrainType.DESERT;
                 return TerrainType.CLEAR;
             }
@@ -133,10 +133,10 @@ namespace PlopLib
             {
                 // Uses the same split as the lowland band, with clear and hills swapped: 19 of 100
                 // clear, 20 desert and 61 hills.
-                int exc = Utility.rnd.Next(100);
-                if (exc > 80)
+                int roll = Utility.rnd.Next(100);
+                if (roll > 80)
                     return TerrainType.CLEAR;
-                else if (exc > 60)
+                else if (roll > 60)
                     return TerrainType.DESERT;
                 return TerrainType.HILLS;
             }

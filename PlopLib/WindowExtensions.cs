@@ -5,7 +5,7 @@ namespace PlopLib
     public static class WindowExtensions
     {
         /// <summary>
-        /// This is never set to false in the shown code, so the explicit Width and Height are
+        /// This is never set to false, so the explicit Width and Height are
         /// always preferred.
         /// </summary>
         static bool m_firstTime = true;

@@ -105,7 +105,7 @@ namespace PlopLib
         /// </summary>
         public WorkingValues FromXML( string xml )
 		{
-			WorkingValues params1 = null;
+			WorkingValues result = null;
 			if ( null != xml && xml.Length > 0 )
 			{
 				try
@@ -114,7 +114,7 @@ namespace PlopLib
 					var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 					using ( var xmlReader = XmlReader.Create( new StringReader( xml ), settings ) )
 					{
-						params1 = (WorkingValues)serializer.Deserialize( xmlReader );
+						result = (WorkingValues)serializer.Deserialize( xmlReader );
 					}
 				}
 				catch ( Exception e )
@@ -123,7 +123,7 @@ namespace PlopLib
 					throw new Exception( "FromXML", e );
 				}
 			}
-			return params1;
+			return result;
 		}
         //basic file read and write routines
 		public bool WriteFile( string fileName ) 
