@@ -181,8 +181,8 @@ namespace PlopLib {
     /// <param name="aHeader">string preceeding the toString value.  Could be empty.</param>
     /// <param name="aDepth">Amount of detail to show: SHORT, MEDIUM, or LONG.</param>
     public void Logit(LogLevel aLevel, string aIndent, string aHeader, IdLibrary.LogDocDepth aDepth) {
-      string item = LogitDetailToString(aLevel, aIndent, aHeader, aDepth);
-      logger.Log(aLevel, item);
+      string detail = LogitDetailToString(aLevel, aIndent, aHeader, aDepth);
+      logger.Log(aLevel, detail);
     }
 
     /// <summary>
@@ -280,10 +280,10 @@ namespace PlopLib {
     public bool ReadFile(string fileName) {
       try {
         StreamReader reader = new StreamReader(fileName);
-        string serializedFriend = reader.ReadToEnd();
+        string xmlString = reader.ReadToEnd();
         reader.Close();
         // FromXML builds a separate instance and does not touch this one.
-        IslandGodItem fi = FromXML(serializedFriend);
+        IslandGodItem fi = FromXML(xmlString);
         // Copies into this instance rather than replacing it, so other holders of this object see
         // the loaded values. An empty file makes FromXML return null, Set then throws, and the
         // result is false.
@@ -329,8 +329,7 @@ namespace PlopLib {
       try {
         logger.Info("Tester: ToStringP(fi2)=[" + ToStringP(fi2) + "]");
         logger.Info("");
-        // The literal 0 converts implicitly to the LogDocDepth enum.
-        fi2.Logit(LogLevel.Info, "", "Tester: Logit without indent:", 0);
+        fi2.Logit(LogLevel.Info, "", "Tester: Logit without indent:", IdLibrary.LogDocDepth.NoDetail);
         fi3.Logit(LogLevel.Info, "   ", "Tester: Logit with indent:", IdLibrary.LogDocDepth.SHORT);
       } catch (Exception ex) {
         logger.Error("Tester: Logit test got ex: " + ex);
@@ -352,7 +351,7 @@ namespace PlopLib {
           logger.Info("Tester: Read " + testFileName + " failed, returning false");
           return false;
         }
-        fi1.Logit(LogLevel.Info, "", "Tester: Read " + testFileName + ":", 0);
+        fi1.Logit(LogLevel.Info, "", "Tester: Read " + testFileName + ":", IdLibrary.LogDocDepth.NoDetail);
 
       } catch (Exception ex) {
         logger.Error("Tester: Read/Write test got ex: " + ex);
@@ -428,8 +427,7 @@ namespace PlopLib {
       // Reset to WAIT on every call so that an ATTACK from an earlier turn never carries over; an
       // unknown or null scenario name matches no case and leaves WAIT.
       mIntention = Intention.WAIT;
-      string scenarioName = Utility.Work.mScenarioName;
-      switch (scenarioName) {
+      switch (Utility.Work.mScenarioName) {
         case "atlantis":
           // do this one separately, because there will be fewer attacks.
           if (rol < 95 && rol < (aTurn * 5)) {
@@ -472,10 +470,10 @@ namespace PlopLib {
         return 0;
       } else if (mName == GOOD_GOD) {
         // Next(0, 10) yields 0 to 9, so level 2 gives 30 to 39, or -39 to -30 when evil.
-        return (mLevel * 15) + aRoller.Next(0, 10); ;
+        return (mLevel * 15) + aRoller.Next(0, 10);
       } else {
         // has got to be bad
-        return -((mLevel * 15) + aRoller.Next(0, 10)); ;
+        return -((mLevel * 15) + aRoller.Next(0, 10));
       }
     }
 

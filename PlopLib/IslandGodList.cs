@@ -153,8 +153,7 @@ namespace PlopLib
       //---------------------------------------------
     {
       // Stores a copy, so later changes to the caller's item do not reach the list.
-      IslandGodItem newItem = new IslandGodItem(item);
-      mTheList.Add(newItem);
+      mTheList.Add(new IslandGodItem(item));
       return;
     }
 
@@ -194,9 +193,9 @@ namespace PlopLib
     {
       // Walks the live list. Adding or removing items during the loop makes List<T> throw
       // InvalidOperationException.
-      foreach (IslandGodItem obj in mTheList)
+      foreach (IslandGodItem item in mTheList)
       {
-        yield return obj;
+        yield return item;
       }
       yield break;
     }
@@ -775,42 +774,42 @@ namespace PlopLib
         // The bequest depends on the scenario index: at or below 0 techsub, 1 techair, otherwise
         // techzapper. If that one is already held, techsteam is given instead.
         int lvl = Utility.ScenarioList.CurIdxValue;
-        string techIdx;
+        string techName;
 
         if (lvl <= 0)
         {
           if (Utility.Work.CurrentTechL.GetName("techsub") == null)
           {
-            techIdx = "techsub";
+            techName = "techsub";
           }
           else
           {
-            techIdx = "techsteam";
+            techName = "techsteam";
           }
         }
         else if (lvl == 1)
         {
           if (Utility.Work.CurrentTechL.GetName("techair") == null)
           {
-            techIdx = "techair";
+            techName = "techair";
           }
           else
           {
-             techIdx = "techsteam";
+             techName = "techsteam";
           }
         }
         else
         {
           if (Utility.Work.CurrentTechL.GetName("techzapper") == null)
           {
-            techIdx = "techzapper";
+            techName = "techzapper";
           }
           else
           {
-            techIdx = "techsteam";
+            techName = "techsteam";
           }
         }
-        Utility.Work.CurrentTechL.AddItem(new TechItem(techIdx, "super", 2000));
+        Utility.Work.CurrentTechL.AddItem(new TechItem(techName, "super", 2000));
         // KillPoint is the random epicenter square (X = column, Y = row), not a stored position of
         // Eranu.
         Utility.KillPoint = new System.Drawing.Point(epicenter.X, epicenter.Y);
@@ -823,11 +822,11 @@ namespace PlopLib
 
         string caption = "Death";
         string mesg = eranu.NameValue + " has died, and bequeaths you "
-          + TechItem.TechToString(techIdx);
+          + TechItem.TechToString(techName);
         ResultBox.Show(caption, mesg, null, false, ResultBox.CenterState.CURMOUSE,
           System.Windows.Forms.MessageBoxButtons.OK);
 
-        aTech1 = techIdx;
+        aTech1 = techName;
       }
     }
 
@@ -977,11 +976,11 @@ namespace PlopLib
 
         // The ending callback takes a single object, so the line name and canvas travel together
         // in this holder.
-        ZapArg zippy = new ZapArg();
-        zippy.Name = animation.Name;
-        zippy.Gc = aGc;
+        ZapArg zapArg = new ZapArg();
+        zapArg.Name = animation.Name;
+        zapArg.Gc = aGc;
 
-        animation.SetEnding(this.HandleEndBeam, zippy);
+        animation.SetEnding(this.HandleEndBeam, zapArg);
         animation.BeginDoubleAnimation(aGc.FindLine(animation.Name, true));
       }
     }
@@ -1009,13 +1008,13 @@ namespace PlopLib
       //------------------------------------
     {
       // Any argument that is not a ZapArg is ignored.
-      ZapArg zipArg = aArg as ZapArg;
-      if (zipArg == null)
+      ZapArg zapArg = aArg as ZapArg;
+      if (zapArg == null)
       {
         return;
       }
-      String name = zipArg.Name;
-      RectCanvas gc = zipArg.Gc;
+      String name = zapArg.Name;
+      RectCanvas gc = zapArg.Gc;
 
       // The lookup is by name, and the line may already be gone, so null is tolerated.
       Line line = gc.FindLine(name, true);
@@ -1113,7 +1112,7 @@ namespace PlopLib
         int power = (int)(sq.Level * 3 - dist / 2);
         if (power > 0)
         {
-          // BeamFireL is only appended to here, never cleared.
+          // BeamFireL is only appended to here; MainWindow.ClearTempMarkers clears it each turn.
           Utility.BeamFireL.Add(new System.Drawing.Point(sq.Col, sq.Row));
           firepower += power;
         }

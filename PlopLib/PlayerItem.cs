@@ -55,10 +55,10 @@ namespace PlopLib
     }
     //=============================================
     public PlayerItem(Utility.Side aSide, string aName, 
-      CommodityList aSlots) : base()
+      CommodityList aCommodities) : base()
       //--------------------------------
     {
-      Set(aSide, aName, aSlots);
+      Set(aSide, aName, aCommodities);
     }
     //==================================
     public PlayerItem(PlayerItem aItem) : base()
@@ -76,14 +76,14 @@ namespace PlopLib
     }
     //===========================================================
     public void Set(Utility.Side aSide, string aName,
-      CommodityList aSlots)
+      CommodityList aCommodities)
       //--------------------------------------------------------
     {
       mSide = aSide;
       mName = aName;
       // Copied through the CommodityList copy constructor, so this record never holds the caller's
       // list object.
-      CommoditiesValue = new CommodityList(aSlots);
+      CommoditiesValue = new CommodityList(aCommodities);
     }
     //==============================
     public void Set(PlayerItem aFrom)
