@@ -309,16 +309,16 @@ namespace PlopLib
             logger.Info("");
 
             logger.Info("Tester:1:");
-            CommodityItem foo;
-            CommodityItem foo1;
-            CommodityItem foo2;
+            CommodityItem fi1;
+            CommodityItem fi2;
+            CommodityItem fi3;
             try
             {
-                foo             = new CommodityItem();
-                foo1            = BuildSample(1);
-                // foo2 is a copy, so renaming it leaves foo1 as "aaa".
-                foo2            = new CommodityItem(foo1);
-                foo2.NameValue  = "bbb";
+                fi1             = new CommodityItem();
+                fi2             = BuildSample(1);
+                // fi3 is a copy, so renaming it leaves fi2 as "aaa".
+                fi3             = new CommodityItem(fi2);
+                fi3.NameValue   = "bbb";
             }
             catch (Exception ex)
             {
@@ -328,10 +328,10 @@ namespace PlopLib
 
             try
             {
-                logger.Info("Tester: ToStringP(fi2)=[" + ToStringP(foo1) + "]");
+                logger.Info("Tester: ToStringP(fi2)=[" + ToStringP(fi2) + "]");
                 logger.Info("");
-                foo1.Logit(LogLevel.Info,       "",  "Tester: Logit without indent:", LogDocDepth.NoDetail);
-                foo2.Logit(LogLevel.Info,   "   ",  "Tester: Logit with indent:", LogDocDepth.TermSubField);
+                fi2.Logit(LogLevel.Info,       "",  "Tester: Logit without indent:", LogDocDepth.NoDetail);
+                fi3.Logit(LogLevel.Info,   "   ",  "Tester: Logit with indent:", LogDocDepth.TermSubField);
             }
             catch (Exception ex)
             {
@@ -342,19 +342,19 @@ namespace PlopLib
             try
             {
                 logger.Info("");
-                if (! foo1.WriteFile(fileName))
+                if (! fi2.WriteFile(fileName))
                 {
                     logger.Info("Tester: WriteFile(" + fileName + ") failed, returning false");
                     return false;
                 }
-                // foo starts from the Reset values, so the log below shows whether the read
-                // actually replaced them with foo1's "aaa", 1, 1.
-                if (! foo.ReadFile(fileName))
+                // fi1 starts from the Reset values, so the log below shows whether the read
+                // actually replaced them with fi2's "aaa", 1, 1.
+                if (! fi1.ReadFile(fileName))
                 {
                     logger.Info("Tester: Read " + fileName + " failed, returning false");
                     return false;
                 }
-                foo.Logit(LogLevel.Info, "", "Tester: Read " + fileName + ":", LogDocDepth.NoDetail);
+                fi1.Logit(LogLevel.Info, "", "Tester: Read " + fileName + ":", LogDocDepth.NoDetail);
             }
             catch (Exception ex)
             {
@@ -377,24 +377,24 @@ namespace PlopLib
             // to the sample number. Any other value gives the Reset values.
             if (aValue == 1)
             {
-                string  n1      = "aaa";
-                int     n2      = 1;
-                int     n3      = 1;
-                tr = new CommodityItem(n1, n2, n3);
+                string  name    = "aaa";
+                int     amount  = 1;
+                int     change  = 1;
+                tr = new CommodityItem(name, amount, change);
             }
             else if (aValue == 2)
             {
-                string  n1      = "bbb";
-                int     n2      = 2;
-                int     n3      = 2;
-                tr = new CommodityItem(n1, n2, n3);
+                string  name    = "bbb";
+                int     amount  = 2;
+                int     change  = 2;
+                tr = new CommodityItem(name, amount, change);
             }
             else if (aValue == 3)
             {
-                string  n1      = "ccc";
-                int     n2      = 3;
-                int     n3      = 3;
-                tr = new CommodityItem(n1, n2, n3);
+                string  name    = "ccc";
+                int     amount  = 3;
+                int     change  = 3;
+                tr = new CommodityItem(name, amount, change);
             }
             else
             {

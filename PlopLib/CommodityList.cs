@@ -136,8 +136,7 @@ namespace PlopLib
         /// </summary>
         public void AddItem(CommodityItem item)
         {
-            CommodityItem  foo = new CommodityItem(item);
-            mTheList.Add(foo);
+            mTheList.Add(new CommodityItem(item));
         }
 
         public int GetCount()
@@ -471,26 +470,26 @@ namespace PlopLib
             string fileName = "testCommodity.xml";
 
             // Construct a list with three items using methods in this class.
-            CommodityItem foo2;
-            CommodityItem foo3;
-            CommodityItem foo4;
+            CommodityItem fi1;
+            CommodityItem fi2;
+            CommodityItem fi3;
             CommodityList    list2;
             CommodityList    list3;
             try
             {
                 logger.Info("");
                 list3   = new CommodityList(new List<CommodityItem>(), 2);
-                foo2    = CommodityItem.BuildSample(1);
-                list3.AddItem(foo2);
+                fi1     = CommodityItem.BuildSample(1);
+                list3.AddItem(fi1);
                 logger.Info("Tester:2: 1 item list string=[" + list3.ToString() + "]");
 
                 // list2 is a copy of list3, so the two items added next leave list3 with only
                 // "aaa".
                 list2   = new CommodityList(list3);
-                foo3    = CommodityItem.BuildSample(2);
-                list2.AddItem(foo3);
-                foo4    = CommodityItem.BuildSample(3);
-                list2.AddItem(foo4);
+                fi2     = CommodityItem.BuildSample(2);
+                list2.AddItem(fi2);
+                fi3     = CommodityItem.BuildSample(3);
+                list2.AddItem(fi3);
                 list2.Logit(LogLevel.Info, "", "Tester:3: List2:", LogDocDepth.NoDetail);
             }
             catch (Exception ex)
@@ -562,28 +561,28 @@ namespace PlopLib
         public static CommodityList BuildSample(int aValue)
         {
             CommodityList tr;
-            CommodityItem foo;
+            CommodityItem fi;
             // CurIdx 1 points at the middle of the three items added below.
             tr = new CommodityList(new List<CommodityItem>(), 1);
             if (aValue == 1 || aValue == 2 || aValue == 3)
             {
                 // All three items are identical, so FindName and GetName always return the first
                 // of them.
-                foo = CommodityItem.BuildSample(aValue);
-                tr.AddItem(foo);
-                foo = CommodityItem.BuildSample(aValue);
-                tr.AddItem(foo);
-                foo = CommodityItem.BuildSample(aValue);
-                tr.AddItem(foo);
+                fi = CommodityItem.BuildSample(aValue);
+                tr.AddItem(fi);
+                fi = CommodityItem.BuildSample(aValue);
+                tr.AddItem(fi);
+                fi = CommodityItem.BuildSample(aValue);
+                tr.AddItem(fi);
             }
             else
             {
-                foo = CommodityItem.BuildSample(-1);    // a.k.a. "unused"
-                tr.AddItem(foo);
-                foo = CommodityItem.BuildSample(-1);    // a.k.a. "unused"
-                tr.AddItem(foo);
-                foo = CommodityItem.BuildSample(-1);    // a.k.a. "unused"
-                tr.AddItem(foo);
+                fi = CommodityItem.BuildSample(-1);    // a.k.a. "unused"
+                tr.AddItem(fi);
+                fi = CommodityItem.BuildSample(-1);    // a.k.a. "unused"
+                tr.AddItem(fi);
+                fi = CommodityItem.BuildSample(-1);    // a.k.a. "unused"
+                tr.AddItem(fi);
             }
             return tr;
         }
@@ -652,7 +651,7 @@ namespace PlopLib
             {
                 // A zero or negative cost always counts as enough. Otherwise the amount must be at
                 // least aCost: amount 5 is enough for cost 5 but not for cost 6.
-                return  (aCost > 0 && commod.AmountValue < aCost ? false : true);
+                return  !(aCost > 0 && commod.AmountValue < aCost);
             }
             // An unknown commodity is never enough, even for a cost of zero.
             return false;
